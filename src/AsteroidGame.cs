@@ -787,6 +787,7 @@ namespace Asteroids
 					Menu m = new Menu();
 					m.ChangePic();
 					m.Show();
+					Application.DoEvents();
 					Thread.Sleep(10000);
 				}
 				Close();
