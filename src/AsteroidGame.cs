@@ -258,9 +258,11 @@ namespace Asteroids
         /// </summary>
         static void Main() {
 			// The game form is built only after the menu's message loop ends and the menu reports
-			// StartGame.
+			// StartGame. A menu closed without Start ends the program.
 			Menu m = new Menu();
             Application.Run(m);
+			if(!m.StartGame)
+				return;
 			do
 			{
 			}while(!m.StartGame);

@@ -55,6 +55,20 @@ namespace Asteroids.Tests
 		}
 
 		[Fact]
+		public void ClosingTheMenuWithoutStartEndsTheProgram() {
+			Thread main = new Thread(() => {
+				Application.Idle += (sender, e) => {
+					foreach (Menu menu in Application.OpenForms.OfType<Menu>().ToList())
+						menu.Close();
+				};
+				typeof(AsteroidGame).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			});
+			main.IsBackground = true;
+			main.Start();
+			Assert.True(main.Join(10000));
+		}
+
+		[Fact]
 		public void AKeyStartsANewGame() {
 			game.Set("score", 300);
 			StartGame();
