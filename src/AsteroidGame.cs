@@ -703,6 +703,8 @@ namespace Asteroids
 						o.PlayExplosion(soundDevice);
 						toBeRemovedObstacles.Add(o);
 						toBeRemovedCannons.Add(c);
+						// One shot destroys the obstacle, so the volley's other shot flies on.
+						break;
 					}
 				}
 				o.Update(elapsedTime,spaceSpeed);
