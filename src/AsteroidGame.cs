@@ -43,7 +43,7 @@ namespace Asteroids
         /// <summary>
         /// Background music of the game
         /// </summary>
-        private Audio backgroundMusic1;
+        private Audio backgroundMusic;
         /// <summary>
         /// Number of objects destroyed in the current level.
         /// </summary>
@@ -270,7 +270,7 @@ namespace Asteroids
 			using (AsteroidGame asteroidGame = new AsteroidGame()) {
 				asteroidGame.Show();
 				// Sound is set up before graphics because InitializeGraphics ends in
-				// LoadDefaultGameOptions, which uses backgroundMusic1. Show comes first so the
+				// LoadDefaultGameOptions, which uses backgroundMusic. Show comes first so the
 				// window exists for the device and the sound cooperative level.
 				asteroidGame.InitializeSound();
 				asteroidGame.InitializeGraphics();
@@ -285,7 +285,7 @@ namespace Asteroids
             soundDevice.SetCooperativeLevel(this, Microsoft.DirectX.DirectSound.CooperativeLevel.Normal);
             // The first track is opened without playing. LoadDefaultGameOptions chooses what
             // actually plays.
-            backgroundMusic1 = new Audio("..\\..\\oldvenus.mp3", false);
+            backgroundMusic = new Audio("..\\..\\oldvenus.mp3", false);
         }
         /// <summary>
         /// Initialize graphics.
@@ -393,18 +393,18 @@ namespace Asteroids
 			// A track is only chosen when none is playing, so restarting a game does not cut off
 			// the current music. The branches test 1 to 5, so the upper bound of Next is treated
 			// as exclusive.
-			if(!backgroundMusic1.Playing){
+			if(!backgroundMusic.Playing){
 				int rand = Utility.Rnd.Next(1,6);
 				if(rand == 1)
-					backgroundMusic1.Open("..\\..\\oldvenus.mp3", true);
+					backgroundMusic.Open("..\\..\\oldvenus.mp3", true);
 				if(rand == 2)
-					backgroundMusic1.Open("..\\..\\oldangel.mp3", true);
+					backgroundMusic.Open("..\\..\\oldangel.mp3", true);
 				if(rand == 3)
-					backgroundMusic1.Open("..\\..\\flyer.mp3", true);
+					backgroundMusic.Open("..\\..\\flyer.mp3", true);
 				if(rand == 4)
-					backgroundMusic1.Open("..\\..\\bodybag.mp3", true);
+					backgroundMusic.Open("..\\..\\bodybag.mp3", true);
 				if(rand == 5)
-					backgroundMusic1.Open("..\\..\\leader.mp3", true);
+					backgroundMusic.Open("..\\..\\leader.mp3", true);
 			}
 
 			obstacleMesh1 = LoadMesh(device, @"..\..\asteroid1.x", 
@@ -611,19 +611,19 @@ namespace Asteroids
 			if(isGameOver || !hasGameStarted) 
 				return;
 			// When a track reaches its end, a new one is picked at random from the same five.
-			if(backgroundMusic1.CurrentPosition == backgroundMusic1.Duration){
-				backgroundMusic1.Stop();
+			if(backgroundMusic.CurrentPosition == backgroundMusic.Duration){
+				backgroundMusic.Stop();
 				int rndInt2 = Utility.Rnd.Next(1,6);
 				if(rndInt2 == 1)
-					backgroundMusic1.Open("..\\..\\oldvenus.mp3", true);
+					backgroundMusic.Open("..\\..\\oldvenus.mp3", true);
 				if(rndInt2 == 2)
-					backgroundMusic1.Open("..\\..\\oldangel.mp3", true);
+					backgroundMusic.Open("..\\..\\oldangel.mp3", true);
 				if(rndInt2 == 3)
-					backgroundMusic1.Open("..\\..\\flyer.mp3", true);
+					backgroundMusic.Open("..\\..\\flyer.mp3", true);
 				if(rndInt2 == 4)
-					backgroundMusic1.Open("..\\..\\bodybag.mp3", true);
+					backgroundMusic.Open("..\\..\\bodybag.mp3", true);
 				if(rndInt2 == 5)
-					backgroundMusic1.Open("..\\..\\leader.mp3", true);
+					backgroundMusic.Open("..\\..\\leader.mp3", true);
 			}
             elapsedTime = Utility.Timer(DirectXTimer.GetElapsedTime);
             spaceDepth0 += spaceSpeed * elapsedTime;

@@ -236,7 +236,7 @@ namespace Asteroids.Tests
 
 		[Fact]
 		public void WhenATrackEndsAnotherPlays() {
-			Audio music = game.Get<Audio>("backgroundMusic1");
+			Audio music = game.Get<Audio>("backgroundMusic");
 			StartGame();
 			Assert.True(music.Playing);
 			Thread.Sleep((int)(music.Duration * 1000) + 100);
