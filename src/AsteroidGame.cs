@@ -47,7 +47,7 @@ namespace Asteroids
         /// <summary>
         /// Number of objects destroyed in the current level.
         /// </summary>
-        private int status;
+        private int objectsDestroyed;
         /// <summary>
         /// Container
         /// </summary>
@@ -431,7 +431,7 @@ namespace Asteroids
 			score = 0;
 			lives = 9;
 			objective = 75;
-			status = 0;
+			objectsDestroyed = 0;
 			level = 1;
 			foreach(Obstacle o in obstacles)
 				o.Dispose();
@@ -445,8 +445,8 @@ namespace Asteroids
 		/// Load level iff user completed a level/crashed.
 		/// </summary>
 		private void LoadLevel(){
-			// status is not reset here, so after a crash the count of destroyed objects toward the
-			// objective is kept. Level 1 has no branch below, so its objective and increment stay
+			// objectsDestroyed is not reset here, so after a crash the count toward the objective
+			// is kept. Level 1 has no branch below, so its objective and increment stay
 			// as LoadDefaultGameOptions left them.
 			spaceDepth0 = 0;
 			spaceDepth1 = -100;
@@ -533,7 +533,7 @@ namespace Asteroids
 				lifeFont.DrawText(null, string.Format("Lives X {0}", 
 					lives), new Rectangle(5, 20, 0, 0), DrawTextFormat.NoClip, Color.Turquoise);
 				missionFont.DrawText(null,string.Format("Objects Destroyed {0} / {1}",
-					status, objective), new Rectangle(5, 35, 0, 0), DrawTextFormat.NoClip, 
+					objectsDestroyed, objective), new Rectangle(5, 35, 0, 0), DrawTextFormat.NoClip, 
 					Color.Turquoise);
 				levelFont.DrawText(null,string.Format("Level {0}",level), new Rectangle(5,
 					50, 0,0), DrawTextFormat.NoClip, Color.Turquoise);
@@ -681,18 +681,18 @@ namespace Asteroids
 						// spaceSpeed of 50 and a ship speed of 10 give 50 * 5 = 250 points.
 						score += (int)(spaceSpeed * (spaceSpeed/ship.Speed));
 						spaceSpeed = spaceSpeed + spaceSpeedIncrement;
-						status++;
-						// status rises by one per hit, so the equality test fires exactly once per
-						// level. level is raised here, before LoadLevel runs, so LoadLevel already
+						objectsDestroyed++;
+						// objectsDestroyed rises by one per hit, so the equality test fires exactly once
+						// per level. level is raised here, before LoadLevel runs, so LoadLevel already
 						// sees the next level's number. Level 6 exists only to mark that all five
 						// levels are done.
-						if(status == objective){
+						if(objectsDestroyed == objective){
 							hasCompletedLevel = true;
 							gameOverTick = Environment.TickCount;
 							// The frame timer is stopped for the pause. LoadLevel and
 							// LoadDefaultGameOptions start it again when the player presses a key.
 							Utility.Timer(DirectXTimer.Stop);
-							status = 0;
+							objectsDestroyed = 0;
 							level++;
 							if(level == 6)
 								hasCompletedGame = true;

@@ -156,17 +156,17 @@ namespace Asteroids.Tests
 			StartGame();
 			Obstacle rock = AddRockBeforeLeftCannon();
 			Fire();
-			game.PaintUntil(() => game.Get<int>("status") > 0);
+			game.PaintUntil(() => game.Get<int>("objectsDestroyed") > 0);
 			Assert.DoesNotContain(rock, game.Get<Obstacles>("obstacles"));
 			Assert.Single(game.Get<Cannons>("cannons"));
 			Assert.Equal(30 * 30 / 10, game.Get<int>("score"));
-			Assert.Equal(1, game.Get<int>("status"));
+			Assert.Equal(1, game.Get<int>("objectsDestroyed"));
 		}
 
 		[Fact]
 		public void ReachingTheObjectiveCompletesTheLevelAndAKeyASecondLaterStartsTheNext() {
 			StartGame();
-			game.Set("status", 74);
+			game.Set("objectsDestroyed", 74);
 			AddRockBeforeLeftCannon();
 			Fire();
 			game.PaintUntil(() => game.Get<bool>("hasCompletedLevel"));
@@ -195,7 +195,7 @@ namespace Asteroids.Tests
 			StartGame();
 			game.Set("level", 5);
 			game.Set("objective", 150);
-			game.Set("status", 149);
+			game.Set("objectsDestroyed", 149);
 			AddRockBeforeLeftCannon();
 			Fire();
 			game.PaintUntil(() => game.Get<bool>("hasCompletedGame"));
