@@ -613,16 +613,16 @@ namespace Asteroids
 			// When a track reaches its end, a new one is picked at random from the same five.
 			if(backgroundMusic.CurrentPosition == backgroundMusic.Duration){
 				backgroundMusic.Stop();
-				int rndInt2 = Utility.Rnd.Next(1,6);
-				if(rndInt2 == 1)
+				int rand = Utility.Rnd.Next(1,6);
+				if(rand == 1)
 					backgroundMusic.Open("..\\..\\oldvenus.mp3", true);
-				if(rndInt2 == 2)
+				if(rand == 2)
 					backgroundMusic.Open("..\\..\\oldangel.mp3", true);
-				if(rndInt2 == 3)
+				if(rand == 3)
 					backgroundMusic.Open("..\\..\\flyer.mp3", true);
-				if(rndInt2 == 4)
+				if(rand == 4)
 					backgroundMusic.Open("..\\..\\bodybag.mp3", true);
-				if(rndInt2 == 5)
+				if(rand == 5)
 					backgroundMusic.Open("..\\..\\leader.mp3", true);
 			}
             elapsedTime = Utility.Timer(DirectXTimer.GetElapsedTime);
@@ -896,29 +896,29 @@ namespace Asteroids
 				if(level == 2)
 					obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh4, obstacleMaterials4, obstacleTextures4, true));
 				if(level == 3){
-					int rand2 = (int)Utility.Rnd.Next(1,5);
-					if(rand2 == 1)
+					int rand = (int)Utility.Rnd.Next(1,5);
+					if(rand == 1)
 							obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh1, obstacleMaterials1, obstacleTextures1, true));
-					if(rand2 == 2)
+					if(rand == 2)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh2, obstacleMaterials2, obstacleTextures2, true));
-					if(rand2 == 3)
+					if(rand == 3)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh3, obstacleMaterials3, obstacleTextures3, true));
-					if(rand2 == 4)
+					if(rand == 4)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh4, obstacleMaterials4, obstacleTextures4, true));
 				}
 				if(level == 4)
 					obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh5, obstacleMaterials5, obstacleTextures5, false));
 				if(level == 5){
-					int rand3 = (int)Utility.Rnd.Next(1,6);
-					if(rand3 == 1)
+					int rand = (int)Utility.Rnd.Next(1,6);
+					if(rand == 1)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh1, obstacleMaterials1, obstacleTextures1, true));
-					if(rand3 == 2)
+					if(rand == 2)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh2, obstacleMaterials2, obstacleTextures2, true));
-					if(rand3 == 3)
+					if(rand == 3)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh3, obstacleMaterials3, obstacleTextures3, true));
-					if(rand3 == 4)
+					if(rand == 4)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh4, obstacleMaterials4, obstacleTextures4, true));
-					if(rand3 == 5)
+					if(rand == 5)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh5, obstacleMaterials5, obstacleTextures5, false));
 				}				
 			}
