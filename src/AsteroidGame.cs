@@ -882,10 +882,10 @@ namespace Asteroids
 				// Each later obstacle is pushed a further two diameters back, so a wave of 12 with
 				// diameter 2 spans about 48 units plus the random jitter.
 				z -= i * (ship.Diameter * 2);
-                float x = (float)Utility.Rnd.Next(-5, 5);
-                float y = (float)Utility.Rnd.Next(-5, 5);
+                float x = Utility.Rnd.Next(-5, 5);
+                float y = Utility.Rnd.Next(-5, 5);
 				if(level == 1){
-					int rand = (int)Utility.Rnd.Next(1,4);
+					int rand = Utility.Rnd.Next(1,4);
 					if(rand == 1)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh1, obstacleMaterials1, obstacleTextures1, true));
 					if(rand == 2)
@@ -896,7 +896,7 @@ namespace Asteroids
 				if(level == 2)
 					obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh4, obstacleMaterials4, obstacleTextures4, true));
 				if(level == 3){
-					int rand = (int)Utility.Rnd.Next(1,5);
+					int rand = Utility.Rnd.Next(1,5);
 					if(rand == 1)
 							obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh1, obstacleMaterials1, obstacleTextures1, true));
 					if(rand == 2)
@@ -909,7 +909,7 @@ namespace Asteroids
 				if(level == 4)
 					obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh5, obstacleMaterials5, obstacleTextures5, false));
 				if(level == 5){
-					int rand = (int)Utility.Rnd.Next(1,6);
+					int rand = Utility.Rnd.Next(1,6);
 					if(rand == 1)
 						obstacles.Add(new Obstacle(device, x, y, z, obstacleMesh1, obstacleMaterials1, obstacleTextures1, true));
 					if(rand == 2)
