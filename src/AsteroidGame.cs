@@ -20,7 +20,7 @@ namespace Asteroids
         public const float Bottom = -5;
         private const float SpaceSize = 100;
         
-        private const float MaximumspaceSpeed = 250f;
+        private const float MaximumSpaceSpeed = 250f;
         private float spaceSpeedIncrement = 0.5f;
 
         private const float ObstacleHeight = -1.5f;
@@ -668,8 +668,8 @@ namespace Asteroids
 					toBeRemovedObstacles.Add(o);
                     // as time goes on, the asteroids will come faster.
 					spaceSpeed = spaceSpeed + spaceSpeedIncrement/2;
-					if(spaceSpeed >= MaximumspaceSpeed)
-						spaceSpeed = MaximumspaceSpeed;
+					if(spaceSpeed >= MaximumSpaceSpeed)
+						spaceSpeed = MaximumSpaceSpeed;
                     // as time goes on, the ship goes faster.
 					ship.IncrementSpeed();
 				}
@@ -697,8 +697,8 @@ namespace Asteroids
 							if(level == 6)
 								hasCompletedGame = true;
 						}
-						if(spaceSpeed >= MaximumspaceSpeed)
-							spaceSpeed = MaximumspaceSpeed;
+						if(spaceSpeed >= MaximumSpaceSpeed)
+							spaceSpeed = MaximumSpaceSpeed;
 						ship.IncrementSpeed();
 						o.PlayExplosion(soundDevice);
 						toBeRemovedObstacles.Add(o);
