@@ -75,7 +75,7 @@ namespace Asteroids
         /// <summary>
         /// Next of star space depth.
         /// </summary>
-        private float spaceDepth1 = -100.0f;
+        private float spaceDepth1 = -SpaceSize;
         /// <summary>
         /// Current star space speed.
         /// </summary>
@@ -418,7 +418,7 @@ namespace Asteroids
 			obstacleMesh5 = LoadMesh(device, @"..\..\Saucer.x", 
 				ref obstacleMaterials5, ref obstacleTextures5);
 			spaceDepth0 = 0;
-			spaceDepth1 = -100;
+			spaceDepth1 = -SpaceSize;
 			spaceSpeed = 30;
 			spaceSpeedIncrement = 0.5f;
 			ship.LocationX = 0.5f;
@@ -449,7 +449,7 @@ namespace Asteroids
 			// is kept. Level 1 has no branch below, so its objective and increment stay
 			// as LoadDefaultGameOptions left them.
 			spaceDepth0 = 0;
-			spaceDepth1 = -100;
+			spaceDepth1 = -SpaceSize;
 			// Levels restart at a scroll speed of 50, while a new game starts at 30.
 			spaceSpeed = 50;
 			ship.LocationX = 0.5f;
